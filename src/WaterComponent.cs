@@ -94,7 +94,7 @@ namespace Island
         /// </summary>
         private void LoadRaw(string filename, byte[] Data, int SizeInBytes)
         {
-            FileStream rawReader = new FileStream(filename, FileMode.Open);
+            FileStream rawReader = new FileStream(filename.Replace('\\', Path.DirectorySeparatorChar), FileMode.Open);
             BinaryReader readFile = new BinaryReader(rawReader);
             readFile.Read(Data, 0, SizeInBytes);
             readFile.Close();
