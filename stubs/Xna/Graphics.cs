@@ -239,8 +239,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public void SetValue(Texture value) { Value = value; }
 
-        public Vector4 GetValueVector4() { return (Vector4)Value; }
-
         public Texture2D GetValueTexture2D() { return (Texture2D)Value; }
     }
 
