@@ -38,6 +38,11 @@ namespace Island
             new Vector3(0, 0, 1), Vector3.Up, Vector3.Up
         };
 
+        /// <summary>
+        /// A 90° field of view with aspect 1, so that the six faces meet at their edges
+        /// </summary>
+        static readonly Matrix faceProjection = Matrix.CreatePerspectiveFieldOfView((float)Math.PI / 2.0f, 1.0f, 1.0f, 50000.0f);
+
         #endregion
 
         /// <summary>
@@ -84,12 +89,10 @@ namespace Island
         protected override void Draw(GameTime gameTime)
         {
             Vector3 position = camera.Position;
-            // A 90° field of view with aspect 1 makes the six faces meet at their edges.
-            Matrix projection = Matrix.CreatePerspectiveFieldOfView((float)Math.PI / 2.0f, 1.0f, 1.0f, 50000.0f);
             for (int face = 0; face < 6; face++)
             {
                 GraphicsDevice.SetRenderTarget(0, environmentTarget, (CubeMapFace)face);
-                sky.Draw(Matrix.CreateLookAt(position, position + faceDirections[face], faceUps[face]), projection, position);
+                sky.Draw(Matrix.CreateLookAt(position, position + faceDirections[face], faceUps[face]), faceProjection, position);
             }
             GraphicsDevice.SetRenderTarget(0, null);
             water.EnvironmentCube = environmentTarget.GetTexture();
