@@ -295,7 +295,7 @@ namespace Island
                         DxDyDzH[n] = new HalfVector4(DxDyDz[n * 3], DxDyDz[n * 3 + 1], DxDyDz[n * 3 + 2], 1.0f);
                     }
                 }
-                WaterDerivTextures[i] = new Texture2D(GraphicsDevice, WaterTexSize, WaterTexSize, 0, TextureUsage.None, SurfaceFormat.HalfVector4);
+                WaterDerivTextures[i] = new Texture2D(GraphicsDevice, WaterTexSize, WaterTexSize, 0, TextureUsage.AutoGenerateMipMap, SurfaceFormat.HalfVector4);
                 WaterDerivTextures[i].SetData(DxDyDzH);
                 WaterDerivTextures[i].GenerateMipMaps(TextureFilter.Linear);
             }

@@ -12,7 +12,7 @@ namespace Microsoft.Xna.Framework.Graphics
 {
     public enum CullMode { None, CullClockwiseFace, CullCounterClockwiseFace }
 
-    public enum TextureUsage { None }
+    public enum TextureUsage { None, AutoGenerateMipMap }
 
     public enum SurfaceFormat { Color, Vector4, HalfVector4 }
 
