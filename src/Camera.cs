@@ -166,21 +166,23 @@ namespace Island
                 cameraAngles.X += 0.01f * GamePad.GetState(PlayerIndex.One).ThumbSticks.Right.Y;
 
             }
-            // previousMouseState is only taken in Initialize, after the mouse was centred. Because
-            // the mouse is put back to the centre every Update, comparing with it gives this
-            // frame's movement alone.
-            if (mouseState.X != previousMouseState.X)
+            // previousMouseState is taken after the mouse was put back to the centre, so comparing
+            // with it gives this frame's movement alone. While another application has the focus
+            // the mouse neither turns the camera nor is centred.
+            if (Game.IsActive && mouseState.X != previousMouseState.X)
             {
                 // 0.001 rad per pixel: moving 100 pixels turns the camera by 0.1 rad, about 5.7
                 // degrees. Moving right lowers the yaw and moving down lowers the pitch.
                 cameraAngles.Y -= 0.001f * (mouseState.X - previousMouseState.X);
             }
-            if (mouseState.Y != previousMouseState.Y)
+            if (Game.IsActive && mouseState.Y != previousMouseState.Y)
             {
                 cameraAngles.X -= 0.001f * (mouseState.Y - previousMouseState.Y);
             }
 
-            Mouse.SetPosition(Game.Window.ClientBounds.Width / 2, Game.Window.ClientBounds.Height / 2);
+            if (Game.IsActive)
+                Mouse.SetPosition(Game.Window.ClientBounds.Width / 2, Game.Window.ClientBounds.Height / 2);
+            previousMouseState = Mouse.GetState();
 
             if(currentKeyboardState.IsKeyDown(Keys.R))
                 position = new Vector3(100, 200, 0);
@@ -201,7 +203,7 @@ namespace Island
                 Vector3.Transform(new Vector3(0, 0, -1), rotationMatrix);
             Vector3 upVector = Vector3.Transform(new Vector3(0, 1, 0), rotationMatrix);
 
-            view = Matrix.CreateLookAt(position, forwardVector, Vector3.Up);
+            view = Matrix.CreateLookAt(position, forwardVector, upVector);
 
             // Rebuilt every Update so a change in the viewport's aspect ratio is picked up. The
             // near plane is 1 and the far plane 50000.

@@ -180,6 +180,11 @@ namespace Microsoft.Xna.Framework
 
         public GraphicsDevice GraphicsDevice { get; internal set; }
 
+        /// <summary>
+        /// False in a frame whose input line says inactive.
+        /// </summary>
+        public bool IsActive { get { return !InputState.Inactive; } }
+
         public ContentManager Content { get; private set; }
 
         public List<GameComponent> Components { get; } = new List<GameComponent>();

@@ -65,14 +65,20 @@ namespace Microsoft.Xna.Framework.Input
     }
 
     /// <summary>
-    /// Reads one frame's line: the names of the keys held, mouse=X,Y and pad=LX,LY,RX,RY.
+    /// Reads one frame's line: the names of the keys held, mouse=X,Y, pad=LX,LY,RX,RY and inactive.
     /// </summary>
     internal static class InputState
     {
+        /// <summary>
+        /// Set for a frame whose line holds inactive: another application has the focus.
+        /// </summary>
+        internal static bool Inactive;
+
         internal static void Read(string line)
         {
             List<Keys> keys = new List<Keys>();
             GamePad.State = new GamePadState();
+            Inactive = false;
             foreach (string word in line.Split(' ', StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] pair = word.Split('=');
@@ -85,6 +91,8 @@ namespace Microsoft.Xna.Framework.Input
                         IsConnected = true,
                         ThumbSticks = new GamePadThumbSticks { Left = new Vector2(values[0], values[1]), Right = new Vector2(values[2], values[3]) }
                     };
+                else if (word == "inactive")
+                    Inactive = true;
                 else if (pair.Length == 1 && char.IsLetter(word[0]) && Enum.TryParse(word, true, out Keys key))
                     keys.Add(key);
                 else

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Island.Tests
@@ -41,6 +42,24 @@ namespace Island.Tests
             // 100 pixels right of the centre lower the yaw by 0.1 rad.
             AssertAt(100 + Step * Math.Cos(Pitch) * Math.Sin(0.1), 200 - Step * Math.Sin(Pitch), -Step * Math.Cos(Pitch) * Math.Cos(0.1),
                 PositionAfter("mouse=500,300", "Up"));
+        }
+
+        [Fact]
+        public void PitchedPastStraightDownTheViewKeepsTheCameraRight()
+        {
+            // 1500 pixels below the centre pitch the camera 1.5 rad further down, past vertical. Right then
+            // moves it one step along its own right, so its start lies one step to the view's left.
+            IslandGame game = new IslandGame();
+            GameRun.Run(game, new[] { "mouse=400,1800", "Right" });
+            AssertAt(-Step, 0, 0, Vector3.Transform(new Vector3(100, 200, 0), game.Component<Camera>().View));
+        }
+
+        [Fact]
+        public void AnInactiveWindowNeitherTurnsTheCameraNorCentresTheMouse()
+        {
+            AssertAt(100, 200 - Step * Math.Sin(Pitch), -Step * Math.Cos(Pitch), PositionAfter("inactive mouse=500,300", "Up"));
+            PositionAfter("inactive mouse=500,300");
+            Assert.Equal(500, Mouse.GetState().X);
         }
 
         [Fact]
