@@ -158,8 +158,7 @@ namespace Island
             // Update the mouse status
             MouseState mouseState = Mouse.GetState();
 
-            GamePadState world = GamePad.GetState(PlayerIndex.One);
-            if (world.IsConnected)
+            if (gamePadState.IsConnected)
             {
                 // Full stick deflection turns 0.01 rad per Update, independent of elapsed time.
                 cameraAngles.Y -= 0.01f * GamePad.GetState(PlayerIndex.One).ThumbSticks.Right.X;
@@ -198,12 +197,12 @@ namespace Island
             if (position.Y > 300.0f)
                 position.Y = 300.0f;
 
-            // Despite its name this is the point one unit ahead of the camera, the look-at target.
-            Vector3 forwardVector = position +
+            // The point one unit ahead of the camera.
+            Vector3 cameraTarget = position +
                 Vector3.Transform(new Vector3(0, 0, -1), rotationMatrix);
             Vector3 upVector = Vector3.Transform(new Vector3(0, 1, 0), rotationMatrix);
 
-            view = Matrix.CreateLookAt(position, forwardVector, upVector);
+            view = Matrix.CreateLookAt(position, cameraTarget, upVector);
 
             // Rebuilt every Update so a change in the viewport's aspect ratio is picked up. The
             // near plane is 1 and the far plane 50000.
