@@ -99,11 +99,9 @@ namespace Island
             // start value -2.0 gives about (-0.91, -0.42, 0).
             float cosA = (float)Math.Cos(sunAngle);
             float sinA = (float)Math.Sin(sunAngle);
-            float z = 0.0f;
-            float w = 0.0f;
 
             // Scale the direction to unit length and make it a global variable
-            lightDirection = new Vector4(sinA, cosA, z, w);
+            lightDirection = new Vector4(sinA, cosA, 0.0f, 0.0f);
             // With sin² + cos² = 1 and w = 0 the length is already 1, so Normalize only evens out
             // rounding.
             lightDirection.Normalize();
