@@ -183,7 +183,6 @@ namespace Island
                 // repeats seamlessly.
                 int Mask = WaterTexSize - 1;
 
-                float DX;
                 int X, Y;
                 // This loop depends on positive wrapping on both X and Y. (Actually,
                 // just X by itself. Y is not used w/o X offset.)
@@ -331,7 +330,6 @@ namespace Island
             // The zero tail is never drawn because triangleCount counts written triangles only.
             faces = new int[(WaterSquarePoints + 1) * (WaterPolarPoints + 1) * 6];
             // Build the rings of vertices, then the triangles between them
-            int log = 0;
             int phase = 0;
             while (phase < WaterSquarePoints)
             {
@@ -341,7 +339,6 @@ namespace Island
                     float t = i * 2 * (float)Math.PI / WaterPolarPoints;
                     float csT = (float)Math.Cos(t);
                     float ssT = (float)Math.Sin(t);
-                    log++;
 
                     // Each ring is a circle of radius 1 with its ring index in Y. Nothing in this
                     // class scales or bends these positions; World only translates them.
