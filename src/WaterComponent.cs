@@ -262,16 +262,16 @@ namespace Island
                             // Example for level 1: texel (3, 5) averages source texels (6, 10),
                             // (6, 11), (7, 10) and (7, 11) of level 0. Only X is set here; Y, Z
                             // and W are filled at the top of the next pass.
-                            float fTmp2 = avgHeight[(tIndex * 2) * oSize + tIndex2 * 2].X;
+                            float average = avgHeight[(tIndex * 2) * oSize + tIndex2 * 2].X;
 
-                            fTmp2 += avgHeight[(tIndex * 2) * oSize + (tIndex2 * 2) + 1].X;
-                            fTmp2 += avgHeight[(tIndex * 2 + 1) * oSize + (tIndex2 * 2)].X;
-                            fTmp2 += avgHeight[(tIndex * 2 + 1) * oSize + (tIndex2 * 2) + 1].X;
+                            average += avgHeight[(tIndex * 2) * oSize + (tIndex2 * 2) + 1].X;
+                            average += avgHeight[(tIndex * 2 + 1) * oSize + (tIndex2 * 2)].X;
+                            average += avgHeight[(tIndex * 2 + 1) * oSize + (tIndex2 * 2) + 1].X;
 
-                            fTmp2 /= 4.0f;
+                            average /= 4.0f;
 
                             avgTmp[tIndex * LoadHeight + tIndex2] = new Vector4();
-                            avgTmp[tIndex * LoadHeight + tIndex2].X = fTmp2;
+                            avgTmp[tIndex * LoadHeight + tIndex2].X = average;
                         }
                     }
 
@@ -313,7 +313,7 @@ namespace Island
         /// </summary>
         protected override void LoadContent()
         {
-            VertexPositionColor[] vertsT;
+            VertexPositionColor[] vertices;
             int[] faces;
 
             // 512 rings of 384 points give 196,608 vertices, more than a 16-bit index can address,
@@ -322,7 +322,7 @@ namespace Island
             int WaterPolarPoints = 384;     //Default = 384
 
             #region Random Varible Initilization
-            vertsT = new VertexPositionColor[WaterSquarePoints * WaterPolarPoints];
+            vertices = new VertexPositionColor[WaterSquarePoints * WaterPolarPoints];
 
             vertexCount = WaterSquarePoints * WaterPolarPoints;
 
@@ -330,56 +330,56 @@ namespace Island
             // The zero tail is never drawn because triangleCount counts written triangles only.
             faces = new int[(WaterSquarePoints + 1) * (WaterPolarPoints + 1) * 6];
             // Build the rings of vertices, then the triangles between them
-            int phase = 0;
-            while (phase < WaterSquarePoints)
+            int ring = 0;
+            while (ring < WaterSquarePoints)
             {
                 float r = 1.0f;
                 for (int i = 0; i < WaterPolarPoints; i++)
                 {
                     float t = i * 2 * (float)Math.PI / WaterPolarPoints;
-                    float csT = (float)Math.Cos(t);
-                    float ssT = (float)Math.Sin(t);
+                    float cosT = (float)Math.Cos(t);
+                    float sinT = (float)Math.Sin(t);
 
                     // Each ring is a circle of radius 1 with its ring index in Y. Nothing in this
                     // class scales or bends these positions; World only translates them.
-                    vertsT[phase * WaterPolarPoints + i] = new VertexPositionColor(
+                    vertices[ring * WaterPolarPoints + i] = new VertexPositionColor(
                                                             new Vector3(
-                                                                    r * csT,
-                                                                    phase,
-                                                                    r * ssT),
+                                                                    r * cosT,
+                                                                    ring,
+                                                                    r * sinT),
                                                Color.Black
                                                );
                 }
-                phase += 1;
+                ring += 1;
             }
 
-            int sub1 = 0;
+            int indexCount = 0;
             triangleCount = 0;
             // The column index runs one past the last point and wraps with %, so each ring's last
             // quad closes back to point 0.
             for (int i = 0; i < WaterPolarPoints + 1; i++)
             {
                 {
-                    phase = 0;
-                    while (phase < WaterSquarePoints - 1)
+                    ring = 0;
+                    while (ring < WaterSquarePoints - 1)
                     {
                         int[] ids = new int[4];
-                        ids[0] = phase * WaterPolarPoints + i % (WaterPolarPoints);
-                        ids[1] = (phase + 1) * WaterPolarPoints + i % (WaterPolarPoints);
-                        ids[2] = (phase + 1) * WaterPolarPoints + (i + 1) % (WaterPolarPoints);
-                        ids[3] = phase * WaterPolarPoints + (i + 1) % (WaterPolarPoints);
+                        ids[0] = ring * WaterPolarPoints + i % (WaterPolarPoints);
+                        ids[1] = (ring + 1) * WaterPolarPoints + i % (WaterPolarPoints);
+                        ids[2] = (ring + 1) * WaterPolarPoints + (i + 1) % (WaterPolarPoints);
+                        ids[3] = ring * WaterPolarPoints + (i + 1) % (WaterPolarPoints);
 
-                        faces[sub1++] = ids[0];
-                        faces[sub1++] = ids[1];
-                        faces[sub1++] = ids[2];
-                        faces[sub1++] = ids[0];
-                        faces[sub1++] = ids[2];
-                        faces[sub1++] = ids[3];
+                        faces[indexCount++] = ids[0];
+                        faces[indexCount++] = ids[1];
+                        faces[indexCount++] = ids[2];
+                        faces[indexCount++] = ids[0];
+                        faces[indexCount++] = ids[2];
+                        faces[indexCount++] = ids[3];
 
                         // Ends at 385 × 511 × 2 = 393,470 triangles, the count passed to
                         // DrawIndexedPrimitives.
                         triangleCount += 2;
-                        phase += 1;
+                        ring += 1;
                     }
                 }
             }
@@ -387,7 +387,7 @@ namespace Island
 
             vb = new VertexBuffer(GraphicsDevice, typeof(VertexPositionColor), WaterSquarePoints * WaterPolarPoints, BufferUsage.WriteOnly);
             ib = new IndexBuffer(GraphicsDevice, typeof(int), (WaterSquarePoints + 1) * (WaterPolarPoints + 1) * 6, BufferUsage.WriteOnly);
-            vb.SetData(vertsT);
+            vb.SetData(vertices);
             ib.SetData(faces);
 
             vertexDeclaration = new VertexDeclaration(GraphicsDevice, VertexPositionColor.VertexElements);
