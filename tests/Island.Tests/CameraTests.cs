@@ -57,8 +57,7 @@ namespace Island.Tests
         [Fact]
         public void AnInactiveWindowNeitherTurnsTheCameraNorCentresTheMouse()
         {
-            AssertAt(100, 200 - Step * Math.Sin(Pitch), -Step * Math.Cos(Pitch), PositionAfter("inactive mouse=500,300", "Up"));
-            PositionAfter("inactive mouse=500,300");
+            AssertAt(100, 200 - Step * Math.Sin(Pitch), -Step * Math.Cos(Pitch), PositionAfter("inactive mouse=500,300", "inactive Up"));
             Assert.Equal(500, Mouse.GetState().X);
         }
 
